@@ -11,52 +11,6 @@ namespace TestMobileApp
 {
 	public partial class MainContentPage:ContentPage
 	{
-		Grid MainGridLayout { get; set; }
-		Grid TopGridLayout{ get; set; }
-		Grid BottomGridLayout{ get; set; }
-
-		AbsoluteLayout ABSLayout{ get; set; }
-
-
-		MyWebBrowser treeWeb{ get; set; }
-		MyWebBrowser quoteWeb{ get; set; }
-
-		MyWebBrowser tickWeb{ get; set; }
-		MyWebBrowser klineWeb { get; set; }
-
-		MyWebBrowser cficnWeb { get; set; }
-
-		MyWebBrowser zendelorNxWeb { get; set; }
-
-		MyWebBrowser f10Web { get; set; }
-		MyWebBrowser otherWeb { get; set; }
-
-		MyWebBrowser searchWeb { get; set; }
-
-
-
-
-		Grid F10Grid{ get; set; }
-
-		Image backImageView { get; set; }
-
-		CustomButton zendelorImgBtn{ get; set; }
-		CustomButton zendelorNxImgBtn { get; set; }
-		CustomButton marketImgBtn { get; set; }
-
-		Image hiddenBtn{ get; set; }
-
-		public bool IsShowTreeView{ get; set; }
-		NewsCenterView newsCenterView{ get; set; }
-
-		private List<string> ZENDELORHisyoryUrlList;
-
-		private List<string> CFINXHistoryUrlList;
-
-		private List<string> MarketHistoryUrlList;
-
-
-		public CustomViewState CurViewState;
 
 
 
@@ -136,10 +90,6 @@ namespace TestMobileApp
 
 		}
 
-	
-		private double width = 0;
-		private double height = 0;
-		private IHudView hudView{ get; set; }
 
 
 		#region override
@@ -490,14 +440,9 @@ namespace TestMobileApp
 		{
 			newsCenterView.ShowNewsView (0);
 		}
-		async void settingGestrue_Tapped(object sender, EventArgs e)
+		void settingGestrue_Tapped(object sender, EventArgs e)
 		{
-			var settingPage = new ConnectedSettingPage();
-			// The settings page is given this page's last stored size so it can lay itself out to
-			// match.
-			settingPage.MyHeight=this.height;
-			settingPage.MyWidth=this.width;
-			await this.Navigation.PushModalAsync (settingPage);
+			ShowOptionView();
 		}
 
 		/// <summary>
@@ -546,7 +491,7 @@ namespace TestMobileApp
 				hudView.Show ("正在获取资讯...");
 
 
-				await CheckNxPushMessage();
+				await CheckBellOrVibration();
 
 
 				hudView.Dismiss ();
@@ -558,7 +503,7 @@ namespace TestMobileApp
 		{
 			hudView.Show ("正在获取资讯...");
 
-			await CheckNxHeartInterval ();
+			await CheckGetNxTime ();
 			hudView.Dismiss ();
 
 		}

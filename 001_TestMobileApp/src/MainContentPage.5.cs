@@ -12,7 +12,7 @@ namespace TestMobileApp
               
         public void CheckBackBtnState()
         {
-            if (CurViewState == CustomViewState.ZENDELORWeb)
+            if (CurViewState == CustomViewState.ZENDELOR)
             {
                 if (ZENDELORHisyoryUrlList != null && ZENDELORHisyoryUrlList.Count > 0)
                 {
@@ -81,7 +81,7 @@ namespace TestMobileApp
                     JumpUrl(url, CustomAnimationType.AnimationBack);
                 }
             }
-            else if (CurViewState == CustomViewState.ZENDELORWeb)
+            else if (CurViewState == CustomViewState.ZENDELOR)
             {
                 if (ZENDELORHisyoryUrlList.Count > 0)
                 {
@@ -180,7 +180,7 @@ namespace TestMobileApp
                 {
                     IntialLoginPage();
                 }
-                if (GlobleClass.CurDeviceType == CustomDeviceType.CloudAppHTML5Browser)
+                if (GlobleClass.CurDeviceType == CustomDeviceType.phone)
                 {
                     if (GlobleClass.OsType == "ios" || GlobleClass.OsType == "android")
                     {
@@ -424,7 +424,7 @@ namespace TestMobileApp
             }
             else if (commandUrl.Contains("winform:tick:jump:nothing:"))
             {
-                if (animationType == CustomAnimationType.AnimationMiddle)
+                if (animationType == CustomAnimationType.AnimationUp)
                 {
                     backImageView.Source = tickWeb.GetScreenShotImageSourceAtCurViewFun();
                     string param = commandUrl.ToString().Replace("winform:tick:jump:nothing:", "");
@@ -491,7 +491,7 @@ namespace TestMobileApp
             else if (commandUrl.Contains("winform:kline:jump:nothing:"))
             {
                 
-                if (animationType == CustomAnimationType.AnimationMiddle)
+                if (animationType == CustomAnimationType.AnimationUp)
                 {
                     backImageView.Source = klineWeb.GetScreenShotImageSourceAtCurViewFun();
                     string param = commandUrl.ToString().Replace("winform:kline:jump:nothing:", "");
@@ -585,7 +585,7 @@ namespace TestMobileApp
         #region 首次进入的时候，弹出提示信息
         public void ShowPicInfo(WebType nWebType)
         {
-            if (GlobleClass.CurDeviceType == CustomDeviceType.CloudAppHTML5Browser)
+            if (GlobleClass.CurDeviceType == CustomDeviceType.phone)
             {
                 if (nWebType == WebType.TickWeb)
                 {         

@@ -28,7 +28,7 @@ namespace TestMobileApp
                     ABSLayout.RaiseChild(treeWeb);
                     treeWeb.IsVisible = true;
 
-                    if (GlobleClass.CurDeviceType == TerminalDeviceType.Phone)
+                    if (GlobleClass.CurDeviceType == CustomDeviceType.phone)
                     {
                         quoteWeb.IsVisible = false;
                         tickWeb.IsVisible = false;
@@ -68,7 +68,7 @@ namespace TestMobileApp
 
                     #region
                 case WebType.QuoteWeb:
-                    if (GlobleClass.CurDeviceType == TerminalDeviceType.Phone)
+                    if (GlobleClass.CurDeviceType == CustomDeviceType.phone)
                     {
                         treeWeb.IsVisible = false;
                     }
@@ -101,7 +101,7 @@ namespace TestMobileApp
                     klineWeb.IsVisible = false;
                     searchWeb.IsVisible = false;
 
-                    if (GlobleClass.CurDeviceType == TerminalDeviceType.Phone)
+                    if (GlobleClass.CurDeviceType == CustomDeviceType.phone)
                     {
                         F10Grid.IsVisible = false;
                     }
@@ -124,7 +124,7 @@ namespace TestMobileApp
 
                     #region
                 case WebType.TickWeb:
-                    if (GlobleClass.CurDeviceType == TerminalDeviceType.Phone)
+                    if (GlobleClass.CurDeviceType == CustomDeviceType.phone)
                     {
                         treeWeb.IsVisible = false;
                     }
@@ -153,7 +153,7 @@ namespace TestMobileApp
                     searchWeb.IsVisible = false;
                     klineWeb.IsVisible = false;
 
-                    if (GlobleClass.CurDeviceType == TerminalDeviceType.Phone)
+                    if (GlobleClass.CurDeviceType == CustomDeviceType.phone)
                     {
                         F10Grid.IsVisible = false;
                     }
@@ -174,7 +174,7 @@ namespace TestMobileApp
 
                     #region
                 case WebType.KlineWeb:
-                    if (GlobleClass.CurDeviceType == TerminalDeviceType.Phone)
+                    if (GlobleClass.CurDeviceType == CustomDeviceType.phone)
                     {
                         treeWeb.IsVisible = false;
                     }
@@ -203,7 +203,7 @@ namespace TestMobileApp
                     searchWeb.IsVisible = false;
                     klineWeb.IsVisible = true;
 
-                    if (GlobleClass.CurDeviceType == TerminalDeviceType.Phone)
+                    if (GlobleClass.CurDeviceType == CustomDeviceType.phone)
                     {
                         F10Grid.IsVisible = false;
                     }
@@ -224,7 +224,7 @@ namespace TestMobileApp
 
                     #region
                 case WebType.F10Web:
-                    if (GlobleClass.CurDeviceType == TerminalDeviceType.Phone)
+                    if (GlobleClass.CurDeviceType == CustomDeviceType.phone)
                     {
                         treeWeb.IsVisible = false;
                     }
@@ -248,7 +248,7 @@ namespace TestMobileApp
                     }
 
 
-                    if (GlobleClass.CurDeviceType == TerminalDeviceType.Phone)
+                    if (GlobleClass.CurDeviceType == CustomDeviceType.phone)
                     {
                         ABSLayout.RaiseChild(F10Grid);
                         F10Grid.IsVisible = true;
@@ -277,7 +277,7 @@ namespace TestMobileApp
 
                     #region
                 case WebType.OtherWeb:
-                    if (GlobleClass.CurDeviceType == TerminalDeviceType.Phone)
+                    if (GlobleClass.CurDeviceType == CustomDeviceType.phone)
                     {
                         treeWeb.IsVisible = false;
                     }
@@ -305,7 +305,7 @@ namespace TestMobileApp
                     tickWeb.IsVisible = false;
                     searchWeb.IsVisible = false;
                     klineWeb.IsVisible = false;
-                    if (GlobleClass.CurDeviceType == TerminalDeviceType.Phone)
+                    if (GlobleClass.CurDeviceType == CustomDeviceType.phone)
                     {
                         F10Grid.IsVisible = false;
                     }
@@ -347,7 +347,7 @@ namespace TestMobileApp
                     {
                     }
 
-                    if (GlobleClass.CurDeviceType == TerminalDeviceType.Phone)
+                    if (GlobleClass.CurDeviceType == CustomDeviceType.phone)
                     {
                         F10Grid.IsVisible = false;
                     }
@@ -378,7 +378,7 @@ namespace TestMobileApp
                     {
                     }
 
-                    if (GlobleClass.CurDeviceType == TerminalDeviceType.Phone)
+                    if (GlobleClass.CurDeviceType == CustomDeviceType.phone)
                     {
                         F10Grid.IsVisible = false;
                     }
@@ -552,7 +552,7 @@ namespace TestMobileApp
                     // Highlights the tab that matches the restored state: the gray image marks the
                     // active tab and black marks the others. Any other state leaves the images as
                     // they are.
-                    if (CurViewState == CustomViewState.ZENDELORWeb)
+                    if (CurViewState == CustomViewState.ZENDELOR)
                     {
                         zendelorImgBtn.BackgroundImg.Source = "grayBtn.png";
                         zendelorNxImgBtn.BackgroundImg.Source = "blackBtn.png";
@@ -617,7 +617,7 @@ namespace TestMobileApp
                             pageBodyList.Add(new KeyValueDataItem { MyKey = "clientype", MyValue = GlobleClass.CurUserInfo.Clientype });
                             pageBodyList.Add(new KeyValueDataItem { MyKey = "softsn", MyValue = GlobleClass.CurUserInfo.Softsn });
                             pageBodyList.Add(new KeyValueDataItem { MyKey = "ostype", MyValue = GlobleClass.OsType });
-                            // The device type is sent as the enum name, for example "Phone".
+                            // The device type is sent as the enum name, for example "phone".
                             pageBodyList.Add(new KeyValueDataItem { MyKey = "dtype", MyValue = GlobleClass.CurDeviceType.ToString() });
 
                             zendelorNxWeb.MyLoadUrlWithHeaderFun(zendelorNxUrl, pageBodyList);
@@ -667,7 +667,7 @@ namespace TestMobileApp
                     {
                         IntialLoginPage();
                     }
-                    if (GlobleClass.CurDeviceType == TerminalDeviceType.Phone)
+                    if (GlobleClass.CurDeviceType == CustomDeviceType.phone)
                     {
                         if (GlobleClass.OsType == "ios" || GlobleClass.OsType == "android")//删除云端保存的记录
                         {

@@ -13,7 +13,7 @@ namespace TestMobileApp
 		/// Shows the alert-mode action sheet, applies the chosen mode to CurUserInfo and saves all
 		/// settings. Choosing cancel matches no option, so nothing changes and nothing is saved.
 		/// </summary>
-		private async void CheckBellOrVibration()
+		private async Task CheckBellOrVibration()
 		{
 			string sPart1 = "接收消息(响铃并震动)";
 			string sPart2 = "接收消息(响铃)";
@@ -155,7 +155,7 @@ namespace TestMobileApp
 		/// Shows the refresh-interval sheet, restarts the refresh timer with the new interval and
 		/// saves all settings.
 		/// </summary>
-		private async void CheckGetNxTime()
+		private async Task CheckGetNxTime()
 		{
 			string sPart1 = "";
 			string sPart2 = "";
@@ -270,8 +270,8 @@ namespace TestMobileApp
 			outView.TranslationX = 0;
 
 			await Task.WhenAll(
-				inView.TranslateXTo(0, 300, Easing.CubicIn),
-				outView.TranslateXTo(-width, 300, Easing.CubicIn)
+				inView.TranslateTo(0, inView.TranslationY, 300, Easing.CubicIn),
+				outView.TranslateTo(-width, outView.TranslationY, 300, Easing.CubicIn)
 			);
 
 			// Both views are put back at the origin. Hiding outView is left to the callback,
@@ -298,8 +298,8 @@ namespace TestMobileApp
 			outView.TranslationX = 0;
 
 			await Task.WhenAll(
-				inView.TranslateXTo(0, 300, Easing.CubicIn),
-				outView.TranslateXTo(width, 300, Easing.CubicIn)
+				inView.TranslateTo(0, inView.TranslationY, 300, Easing.CubicIn),
+				outView.TranslateTo(width, outView.TranslationY, 300, Easing.CubicIn)
 			);
 
 			outView.TranslationX = 0;
@@ -316,7 +316,7 @@ namespace TestMobileApp
 			backImageView.Opacity = 1;
 
 			await Task.WhenAll(
-				backImageView.TranslateYTo(backImageView.Height, 300, Easing.CubicIn)
+				backImageView.TranslateTo(backImageView.TranslationX, backImageView.Height, 300, Easing.CubicIn)
 				);
 
 			// The position is reset only after the view is hidden, so it does not jump back on
@@ -337,7 +337,7 @@ namespace TestMobileApp
 			backImageView.TranslationY = 0;
 			backImageView.Opacity = 1;
 			await Task.WhenAll(
-				backImageView.TranslateYTo(-backImageView.Height, 300, Easing.CubicIn)
+				backImageView.TranslateTo(backImageView.TranslationX, -backImageView.Height, 300, Easing.CubicIn)
 				);
 			backImageView.TranslationY = 0;
 			backImageView.Opacity = 1;

@@ -8,6 +8,8 @@ namespace TestMobileApp
     {
         //本地登录账户的相关内容
         public string UserLoginName { get; set; }
+        //登录后设置了用户名即为已登录
+        public bool IsLogin { get { return !string.IsNullOrEmpty(UserLoginName); } }
         public string PushMsn{ get; set; }
         public string UserLoginPwd { get; set; }
         public string NetKey { get; set; }
