@@ -2,6 +2,7 @@ using System;
 using System.Text;
 using Xamarin.Forms;
 
+[assembly: Xamarin.Forms.Dependency(typeof(TestMobileApp.Droid.ClsCryptoForAndroid))]
 namespace TestMobileApp.Droid
 {
     /// <summary>

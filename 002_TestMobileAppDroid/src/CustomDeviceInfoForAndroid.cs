@@ -15,6 +15,7 @@ using Android.Provider;
 
 
 
+[assembly: Xamarin.Forms.Dependency(typeof(TestMobileApp.Droid.CustomDeviceInfoForAndroid))]
 namespace TestMobileApp.Droid
 {
     /// <summary>

@@ -207,12 +207,12 @@ namespace TestMobileApp.Droid
                                     {
                                         //跳转页面
                                         string LinkUrl = "winform:other:jump:nothing:http://www.news.example/newspage.aspx?id=" + getCurMessage[0].showpara + "&optype=android";
-                                        if (GlobleClass.CurDeviceType == CustomDeviceType.Phone)
+                                        if (GlobleClass.CurDeviceType == CustomDeviceType.phone)
                                         {
                                             LinkUrl = "winform:other:jump:nothing:http://m.news.example/newspage.aspx?id=" + getCurMessage[0].showpara + "&optype=android";
                                         }
                                         MainContentPage pagenow = PageNow as MainContentPage;
-                                        pagenow.JumpUrl(LinkUrl, CustomAnimationType.presentModal);
+                                        pagenow.JumpUrl(LinkUrl, CustomAnimationType.AnimationIn);
                                     }
                                 }
                             });
