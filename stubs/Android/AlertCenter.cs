@@ -17,7 +17,7 @@ namespace Xamarin.Controls
 
         public void PostMessage(string text, string title, int iconId, Action onTap)
         {
-            DeviceState.Ask(new Prompt { Kind = "message", Text = title + " " + text, Choices = new[] { text }, Answer = choice => onTap?.Invoke() });
+            DeviceState.Ask(new Prompt { Kind = "message", Text = title + " " + text, Choices = new string[0], Answer = choice => onTap?.Invoke() });
         }
     }
 }

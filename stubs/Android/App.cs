@@ -200,6 +200,7 @@ namespace Android.Content
             }
             Directory.CreateDirectory(Path.GetDirectoryName(path));
             new XElement("map", map.Select(p => new XElement("string", new XAttribute("name", p.Key), p.Value))).Save(path);
+            DeviceState.Show("preferences", Path.GetFileName(path) + " " + string.Join(" ", edits.Select(e => e.Key + "=" + e.Value)));
             return true;
         }
 
@@ -321,11 +322,13 @@ namespace Android.App
 
         public void PerformResume()
         {
+            DeviceState.Show("activity", GetType().Name + " resumed");
             OnResume();
         }
 
         public void PerformPause()
         {
+            DeviceState.Show("activity", GetType().Name + " paused");
             OnPause();
         }
 
@@ -343,6 +346,7 @@ namespace Android.App
         public void PerformBackKey()
         {
             backTracking = false;
+            DeviceState.Show("key", "back");
             OnKeyDown(Keycode.Back, new KeyEvent(KeyEventActions.Down, Keycode.Back));
             if (backTracking)
             {
@@ -465,11 +469,16 @@ namespace Android.App
 
             public Builder SetPositiveButton(string text, EventHandler<DialogClickEventArgs> handler)
             {
-                buttons.Add(new KeyValuePair<string, EventHandler<DialogClickEventArgs>>(text, handler));
-                return this;
+                return AddButton(text, handler);
             }
 
             public Builder SetNegativeButton(string text, EventHandler<DialogClickEventArgs> handler)
+            {
+                return AddButton(text, handler);
+            }
+
+            /// <summary>The device shows the buttons in the order they were set.</summary>
+            Builder AddButton(string text, EventHandler<DialogClickEventArgs> handler)
             {
                 buttons.Add(new KeyValuePair<string, EventHandler<DialogClickEventArgs>>(text, handler));
                 return this;

@@ -37,11 +37,13 @@ namespace Xamarin.Forms
         {
             Context = activity;
             Device.PlatformServices = new Platform.Android.AndroidPlatformServices(DeviceState.Looper);
+            Ticker.SetDefault(Device.PlatformServices.CreateTicker());
             Device.Info = new Platform.Android.AndroidDeviceInfo();
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, Platform.Android.SystemResourcesProvider>();
             Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
             IsInitialized = true;
+            DeviceState.Show("forms", "initialised");
         }
     }
 }
@@ -161,6 +163,7 @@ namespace Xamarin.Forms.Platform.Android
         protected void LoadApplication(Application application)
         {
             this.application = application;
+            DeviceState.Show("application", application.GetType().FullName + " loaded");
             global::Xamarin.Forms.Application.Current = application;
             navigation = new ModalNavigation(application);
             application.NavigationProxy.Inner = navigation;

@@ -321,7 +321,12 @@ namespace AndroidStandIn
         public static void Ask(Prompt prompt)
         {
             Prompts.Add(prompt);
-            Show(prompt.Kind, prompt.Text + " [" + string.Join(" / ", prompt.Choices) + "]");
+            Show(prompt.Kind, Describe(prompt));
+        }
+
+        public static string Describe(Prompt prompt)
+        {
+            return prompt.Text + (prompt.Choices.Length > 0 ? " [" + string.Join(" / ", prompt.Choices) + "]" : "");
         }
 
         /// <summary>Answers the newest prompt that offers text as a choice, or whose text holds it.</summary>

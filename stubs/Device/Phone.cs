@@ -172,6 +172,14 @@ namespace StandInDevice
             return (page as NavigationPage)?.CurrentPage ?? page;
         }
 
+        /// <summary>The NavigationPage shown with a page pushed on its root, whose bar has a back arrow.</summary>
+        static NavigationPage PushedPages()
+        {
+            var application = Xamarin.Forms.Application.Current;
+            var navigation = application.NavigationProxy.ModalStack.LastOrDefault() ?? application.MainPage;
+            return navigation is NavigationPage pages && pages.Navigation.NavigationStack.Count > 1 ? pages : null;
+        }
+
         /// <summary>The visible elements of the top page, in drawing order (the last on top).</summary>
         static IEnumerable<Element> Visible(Element element)
         {
@@ -220,6 +228,10 @@ namespace StandInDevice
             var page = TopPage();
             var elements = Visible(page).ToList();
             DeviceState.Show("screen", page.GetType().Name + " " + page.Title);
+            if (PushedPages() != null)
+            {
+                DeviceState.Show("navigation bar", "← " + page.Title);
+            }
             DeviceState.Show("text", string.Join(" | ", elements.Select(TextOf).Where(t => !string.IsNullOrEmpty(t))));
             foreach (var list in elements.OfType<ListView>())
             {
@@ -242,7 +254,11 @@ namespace StandInDevice
             }
             foreach (var prompt in DeviceState.Prompts)
             {
-                DeviceState.Show("open " + prompt.Kind, prompt.Text + " [" + string.Join(" / ", prompt.Choices) + "]");
+                DeviceState.Show("open " + prompt.Kind, DeviceState.Describe(prompt));
+            }
+            foreach (var notification in DeviceState.Notifications)
+            {
+                DeviceState.Show("notification " + (DeviceState.Notifications.IndexOf(notification) + 1), notification.Title + " | " + notification.Text);
             }
         }
 
@@ -305,9 +321,15 @@ namespace StandInDevice
             web.FollowLink(address);
         }
 
-        /// <summary>Taps the topmost button, tappable view or list row showing text (exactly, else in part), or an image by file name.</summary>
+        /// <summary>Taps the navigation bar's back arrow (←), else the topmost button, tappable view or list row showing text (exactly, else in part), or an image by file name.</summary>
         static void Tap(string text)
         {
+            if (text == "←" && PushedPages() != null)
+            {
+                DeviceState.Show("tap", "← (navigation bar)");
+                PushedPages().PopAsync();
+                return;
+            }
             var elements = Visible(TopPage()).Reverse().ToList();
             foreach (var exact in new[] { true, false })
             {
@@ -342,7 +364,12 @@ namespace StandInDevice
                     }
                 }
             }
-            if (!DeviceState.Answer(text))
+            if (DeviceState.Prompts.Any(p => p.Text.Contains(text)))
+            {
+                DeviceState.Show("tap", text);
+                DeviceState.Answer(text);
+            }
+            else
             {
                 DeviceState.Show("device", "nothing to tap showing " + text);
             }

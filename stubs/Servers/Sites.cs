@@ -277,6 +277,12 @@ namespace StandInServers
                 var news = data.PushMessages.FirstOrDefault(m => m.ShowType == "cfinews" && m.ShowPara == request.Query["id"]);
                 return news == null ? NotFound(request) : Page("新闻", "<h3>" + Html(news.Text) + "</h3><p>" + news.CreateTime + "</p>");
             }
+            if (path == "/loginpage_sms.aspx" || path == "/register.aspx")
+            {
+                string title = path == "/register.aspx" ? "用户注册" : "短信找回密码";
+                return Page(title, "<h3>" + title + "</h3><form action=\"" + Html(path) + "\" method=\"post\">手机号 <input type=\"text\" name=\"tel\" value=\"\" /> <input type=\"submit\" value=\"" + title + "\" /></form>"
+                    + Link(request.Query["backpage"].ToString() == "" ? "/" : "/" + request.Query["backpage"], "返回"));
+            }
             var body = new StringBuilder("<h3>" + request.Host.Host + " 财经首页</h3><ul>");
             foreach (var stock in data.Stocks.Where(s => s.Group != "index"))
             {
