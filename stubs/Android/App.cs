@@ -15,10 +15,7 @@ namespace Android.Content.PM
 {
     public enum LaunchMode
     {
-        Multiple = 0,
-        SingleTop = 1,
         SingleTask = 2,
-        SingleInstance = 3,
     }
 
     [Flags]
@@ -89,9 +86,7 @@ namespace Android.Content
     [Flags]
     public enum ActivityFlags
     {
-        NewTask = 0x10000000,
         SingleTop = 0x20000000,
-        ClearTop = 0x4000000,
     }
 
     public class Intent : Java.Lang.Object
@@ -118,8 +113,6 @@ namespace Android.Content
 
         public Bundle Extras { get; private set; }
 
-        public ActivityFlags Flags { get; private set; }
-
         /// <summary>Stand-in: the class an explicit intent names.</summary>
         public Type Component { get; }
 
@@ -135,9 +128,9 @@ namespace Android.Content
             return this;
         }
 
+        /// <summary>The stand-in has one task and one activity: the flags change nothing.</summary>
         public Intent SetFlags(ActivityFlags flags)
         {
-            Flags = flags;
             return this;
         }
 
@@ -371,7 +364,6 @@ namespace Android.App
 
     public enum StartCommandResult
     {
-        NotSticky = 2,
         Sticky = 1,
     }
 

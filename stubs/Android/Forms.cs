@@ -31,8 +31,6 @@ namespace Xamarin.Forms
     {
         public static global::Android.Content.Context Context { get; private set; }
 
-        public static bool IsInitialized { get; private set; }
-
         public static void Init(global::Android.Content.Context activity, global::Android.OS.Bundle bundle)
         {
             Context = activity;
@@ -42,7 +40,6 @@ namespace Xamarin.Forms
             Device.SetIdiom(TargetIdiom.Phone);
             DependencyService.Register<ISystemResourcesProvider, Platform.Android.SystemResourcesProvider>();
             Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
-            IsInitialized = true;
             DeviceState.Show("forms", "initialised");
         }
     }
@@ -65,8 +62,6 @@ namespace Xamarin.Forms.Platform.Android
 
     public interface IVisualElementRenderer
     {
-        VisualElement Element { get; }
-
         /// <summary>The native view that shows the element.</summary>
         global::Android.Views.View View { get; }
 
@@ -84,8 +79,6 @@ namespace Xamarin.Forms.Platform.Android
         public TView Element { get; private set; }
 
         public TNativeView Control { get; private set; }
-
-        VisualElement IVisualElementRenderer.Element => Element;
 
         global::Android.Views.View IVisualElementRenderer.View => Control;
 

@@ -66,20 +66,6 @@ namespace AndroidStandIn
             Post(() => d(state), 0);
         }
 
-        public override void Send(SendOrPostCallback d, object state)
-        {
-            if (IsMainThread)
-            {
-                d(state);
-                return;
-            }
-            using (var done = new ManualResetEventSlim())
-            {
-                Post(() => { try { d(state); } finally { done.Set(); } }, 0);
-                done.Wait();
-            }
-        }
-
         /// <summary>Background work the looper waits for before its clock moves on.</summary>
         public void BeginWork()
         {

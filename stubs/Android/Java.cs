@@ -55,12 +55,11 @@ namespace Java.Security
 
         public static MessageDigest GetInstance(string algorithm)
         {
-            switch (algorithm.ToUpperInvariant())
+            if (algorithm.ToUpperInvariant() != "MD5")
             {
-                case "MD5": return new MessageDigest(IncrementalHash.CreateHash(HashAlgorithmName.MD5));
-                case "SHA-1": return new MessageDigest(IncrementalHash.CreateHash(HashAlgorithmName.SHA1));
-                default: throw new NoSuchAlgorithmException();
+                throw new NoSuchAlgorithmException();
             }
+            return new MessageDigest(IncrementalHash.CreateHash(HashAlgorithmName.MD5));
         }
 
         public void Update(byte[] input, int offset, int len)

@@ -56,11 +56,6 @@ namespace Android.OS
         {
         }
 
-        public bool Post(Action action)
-        {
-            return PostDelayed(action, 0);
-        }
-
         public bool PostDelayed(Action action, long delayMillis)
         {
             looper.Post(action, delayMillis);
@@ -271,11 +266,8 @@ namespace Android.Text
                 }
                 lineWidth += charWidth;
             }
-            LineCount = lines;
             Height = (int)Math.Ceiling(lines * (paint.TextSize * 1.17 * spacingmult + spacingadd));
         }
-
-        public int LineCount { get; }
 
         public int Height { get; }
     }
@@ -283,13 +275,9 @@ namespace Android.Text
 
 namespace Android.Util
 {
+    /// <summary>Android's log; the app's files only import this namespace.</summary>
     public static class Log
     {
-        public static int Info(string tag, string msg)
-        {
-            DeviceState.Show("log", tag + ": " + msg);
-            return 0;
-        }
     }
 }
 

@@ -55,7 +55,6 @@ namespace Android.Views
     public enum KeyEventActions
     {
         Down = 0,
-        Up = 1,
     }
 
     public sealed class KeyEvent : Java.Lang.Object
@@ -74,7 +73,6 @@ namespace Android.Views
     public enum MotionEventActions
     {
         Down = 0,
-        Up = 1,
     }
 
     public sealed class MotionEvent : Java.Lang.Object
@@ -93,7 +91,6 @@ namespace Android.Widget
 {
     public enum ToastLength
     {
-        Short = 0,
         Long = 1,
     }
 

@@ -226,10 +226,9 @@ namespace Android.Webkit
         }
     }
 
+    /// <summary>Kept and not acted on: the stand-in neither runs scripts nor zooms.</summary>
     public class WebSettings : Java.Lang.Object
     {
-        bool supportZoom = true;
-
         public bool JavaScriptEnabled { get; set; }
 
         public bool BuiltInZoomControls { get; set; }
@@ -238,20 +237,12 @@ namespace Android.Webkit
 
         public void SetSupportZoom(bool support)
         {
-            supportZoom = support;
-        }
-
-        public bool SupportZoom()
-        {
-            return supportZoom;
         }
     }
 
     public enum ClientError
     {
-        Unknown = -1,
         Connect = -6,
-        Timeout = -8,
     }
 
     public class WebViewClient : Java.Lang.Object
