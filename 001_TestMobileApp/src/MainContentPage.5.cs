@@ -18,7 +18,7 @@ namespace TestMobileApp
                 {
                     backImgBtn.BackgroundImg.Source = ImageSource.FromFile("backBtn.png");
                 }
-                else if (cficnWeb.CurUrl != "http://m.finance-portal.example/" && cficnWeb.CurUrl != "http://www.finance-portal.example/" && cficnWeb.CurUrl != "http://www.finance-portal.example/index.aspx?client=pc")
+                else if (cficnWeb.CurUrl != "http://m.portal.example/" && cficnWeb.CurUrl != "http://www.portal.example/" && cficnWeb.CurUrl != "http://www.portal.example/index.aspx?client=pc")
                 {
                     backImgBtn.BackgroundImg.Source = ImageSource.FromFile("backBtn.png");
                 }
@@ -99,7 +99,7 @@ namespace TestMobileApp
                         ShowWebViewWidthKey(WebType.ZENDELORWeb);
                     }
                 }
-                else if (cficnWeb.CurUrl != "http://m.finance-portal.example/" && cficnWeb.CurUrl != "http://www.finance-portal.example/" && cficnWeb.CurUrl != "http://www.finance-portal.example/index.aspx?client=pc")
+                else if (cficnWeb.CurUrl != "http://m.portal.example/" && cficnWeb.CurUrl != "http://www.portal.example/" && cficnWeb.CurUrl != "http://www.portal.example/index.aspx?client=pc")
                 {
                     ShowWebViewWidthKey(WebType.ZENDELORWeb);
                     cficnWeb.myGoBack();

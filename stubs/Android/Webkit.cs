@@ -212,7 +212,9 @@ namespace Android.Webkit
                 client.OnReceivedError(this, ClientError.Connect, error, entry.Url);
                 return;
             }
-            Url = entry.Url;
+            // As Android does, the view's address is the normalised one (http://host becomes http://host/).
+            Uri address;
+            Url = entry.Data == null && Uri.TryCreate(entry.Url, UriKind.Absolute, out address) ? address.AbsoluteUri : entry.Url;
             Document = document;
             Scripts.Clear();
             if (addToHistory)

@@ -96,7 +96,7 @@ namespace TestMobileApp.Tests
             var lines = phone.LogIn(Guest);
 
             Assert.Contains("page: MainContentPage ", lines);
-            Assert.Contains("loaded: http://m.portal.example", lines);
+            Assert.Contains("loaded: http://m.portal.example/", lines);
             string shown = phone.Do("screen").Line("text: ");
             Assert.Contains("ZENDELOR.CN", shown);
             Assert.Contains("市场", shown);
@@ -154,7 +154,7 @@ namespace TestMobileApp.Tests
             Assert.Contains("loaded: " + QuoteServer + "/tree.html#dtype=phone&clienttype=winform", lines);
             Assert.Contains("loaded: " + QuoteServer + "/chart_tick.html#stockid=714&st=0&dtype=phone&clienttype=winform", lines);
             Assert.Contains("loaded: " + QuoteServer + "/chart_day.html#stockid=714&ktype=day&st=0&dtype=phone&clienttype=winform", lines);
-            Assert.Contains("loaded: http://m.portal.example", lines);
+            Assert.Contains("loaded: http://m.portal.example/", lines);
             foreach (var index in fixture.Data.Stocks.Where(s => s.Group == "index"))
             {
                 float close = float.Parse(index.Close), last = float.Parse(index.Last);
@@ -185,7 +185,9 @@ namespace TestMobileApp.Tests
             phone.Run("tap backBtn.png", "wait 1");
             Assert.Equal("web: " + QuoteServer + "/tree.html#dtype=phone&clienttype=winform", phone.Do("screen").Line("web: "));
             phone.Do("tap ZENDELOR.CN");
-            Assert.Equal("web: http://m.portal.example", phone.Do("screen").Line("web: "));
+            var portal = phone.Do("screen");
+            Assert.Equal("web: http://m.portal.example/", portal.Line("web: "));
+            Assert.StartsWith("text: blackBtn.png | grayBtn.png | ZENDELOR.CN", portal.Line("text: "));
         }
 
         [Fact]

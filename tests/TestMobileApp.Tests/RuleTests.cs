@@ -76,7 +76,7 @@ namespace TestMobileApp.Tests
             phone.Run("tap ZENDELOR.CN", "click " + Tick(600000), "wait 1");
             Assert.StartsWith("web: " + quoteServer + "/chart_tick.html", phone.Do("screen").Line("web: "));
             phone.Run("back", "wait 1");
-            Assert.Equal("web: http://m.portal.example", phone.Do("screen").Line("web: "));
+            Assert.Equal("web: http://m.portal.example/", phone.Do("screen").Line("web: "));
 
             phone.Run("tap 内线", "click " + membersServer + "/vipnews.aspx?id=101", "wait 1");
             Assert.StartsWith("web: " + membersServer + "/vipnews.aspx?id=101&tm=", phone.Do("screen").Line("web: "));
