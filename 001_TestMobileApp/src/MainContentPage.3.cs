@@ -11,10 +11,6 @@ namespace TestMobileApp
 {
 	public partial class MainContentPage:ContentPage
 	{
-
-
-
-
 		/// <summary>
 		/// Only one of the three live views should keep polling. Showing search pauses all three
 		/// timers, and hiding it resumes the timer of the view that is visible.

@@ -4,7 +4,6 @@
 // renderers of their views, and answers DisplayAlert and DisplayActionSheet through the device.
 using System;
 using System.Collections.Generic;
-using System.ComponentModel;
 using System.IO;
 using System.Linq;
 using System.Net.Http;
@@ -87,11 +86,9 @@ namespace Xamarin.Forms.Platform.Android
             var oldElement = Element;
             if (oldElement != null)
             {
-                oldElement.PropertyChanged -= OnElementPropertyChanged;
                 oldElement.SizeChanged -= OnElementSizeChanged;
             }
             Element = (TView)element;
-            Element.PropertyChanged += OnElementPropertyChanged;
             Element.SizeChanged += OnElementSizeChanged;
             OnElementChanged(new ElementChangedEventArgs<TView>(oldElement, Element));
         }
@@ -102,10 +99,6 @@ namespace Xamarin.Forms.Platform.Android
         }
 
         protected virtual void OnElementChanged(ElementChangedEventArgs<TView> e)
-        {
-        }
-
-        protected virtual void OnElementPropertyChanged(object sender, PropertyChangedEventArgs e)
         {
         }
 
@@ -237,19 +230,26 @@ namespace Xamarin.Forms.Platform.Android
 
         Page Top => modals.Count > 0 ? modals[modals.Count - 1] : application.MainPage;
 
-        /// <summary>Shows a page: renderers, layout to the screen, and Appearing.</summary>
+        /// <summary>Shows the application's MainPage.</summary>
         public void Show(Page page)
         {
+            Present(null, page);
+        }
+
+        /// <summary>Shows a page over another: renderers for it and for what is added to it later, and the pages a NavigationPage pushes.</summary>
+        void Present(Page leaving, Page page)
+        {
             page.DescendantAdded += (sender, e) => Platform.Attach(e.Element);
-            foreach (var navigationPage in new[] { page }.OfType<NavigationPage>())
+            if (page is NavigationPage navigationPage)
             {
                 navigationPage.Pushed += (sender, e) => Replace(navigationPage.Navigation.NavigationStack.Reverse().Skip(1).FirstOrDefault(), e.Page);
                 navigationPage.Popped += (sender, e) => Replace(e.Page, navigationPage.CurrentPage);
             }
             Platform.Attach(page);
-            Replace(null, page);
+            Replace(leaving, page);
         }
 
+        /// <summary>Layout to the screen, Disappearing for the page leaving and Appearing for the one coming.</summary>
         static void Replace(Page leaving, Page coming)
         {
             leaving?.SendDisappearing();
@@ -270,9 +270,7 @@ namespace Xamarin.Forms.Platform.Android
             page.Parent = application;
             page.NavigationProxy.Inner = application.NavigationProxy;
             modals.Add(page);
-            page.DescendantAdded += (sender, e) => Platform.Attach(e.Element);
-            Platform.Attach(page);
-            Replace(leaving, page);
+            Present(leaving, page);
             return Task.CompletedTask;
         }
 

@@ -4,6 +4,7 @@
 // thread, printing what the app shows and does, one line an event.
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -69,10 +70,12 @@ namespace StandInDevice
             int start = log.Count;
             string[] words = action.Trim().Split(new[] { ' ' }, 2);
             string argument = words.Length > 1 ? words[1].Trim() : "";
+            double seconds;
+            int number;
             switch (words[0])
             {
-                case "wait":
-                    DeviceState.Looper.Run((long)(double.Parse(argument) * 1000));
+                case "wait" when double.TryParse(argument, NumberStyles.Float, CultureInfo.InvariantCulture, out seconds):
+                    DeviceState.Looper.Run((long)(seconds * 1000));
                     break;
                 case "screen":
                     RunOnMainThread(Screen);
@@ -105,10 +108,10 @@ namespace StandInDevice
                     DeviceState.NetworkOn = argument != "off";
                     DeviceState.Show("network", DeviceState.NetworkOn ? "on" : "off");
                     break;
-                case "notification":
+                case "notification" when int.TryParse(argument, out number):
                     RunOnMainThread(() =>
                     {
-                        if (!DeviceState.TapNotification(int.Parse(argument)))
+                        if (!DeviceState.TapNotification(number))
                         {
                             DeviceState.Show("device", "no notification " + argument);
                         }
