@@ -93,6 +93,8 @@ namespace TestMobileApp.Tests
             var user = GlobleClass.CurUserInfo;
 
             user.NxMessagaList = new List<ylHybridMessage>();
+            // The last row loses its quote, as one the quote server does not answer for.
+            user.IndexDataList[user.IndexDataList.Count - 1].Plast = user.IndexDataList[user.IndexDataList.Count - 1].Pclose = 0;
             page.RefreshMessageList(true, true);
             Assert.Equal("点击查看消息列表！", page.MessageList[0].MessageString);
             for (int i = 0; i < user.IndexDataList.Count; i++)
@@ -100,7 +102,7 @@ namespace TestMobileApp.Tests
                 var index = user.IndexDataList[i];
                 var stock = fixture.Data.Stocks.FirstOrDefault(s => s.Id == index.Stockid);
                 var shown = page.MessageList[i + 1];
-                if (stock == null)
+                if (index.Pclose == 0)
                 {
                     Assert.Equal(Color.Gray, shown.MessageColor);
                     Assert.Equal(index.StockName + " 0 0.00% 0", shown.MessageString);
