@@ -94,7 +94,8 @@ namespace TestMobileApp.Tests
 
             user.NxMessagaList = new List<ylHybridMessage>();
             // The last row loses its quote, as one the quote server does not answer for.
-            user.IndexDataList[user.IndexDataList.Count - 1].Plast = user.IndexDataList[user.IndexDataList.Count - 1].Pclose = 0;
+            var lastRow = user.IndexDataList[user.IndexDataList.Count - 1];
+            lastRow.Plast = lastRow.Pclose = 0;
             page.RefreshMessageList(true, true);
             Assert.Equal("点击查看消息列表！", page.MessageList[0].MessageString);
             for (int i = 0; i < user.IndexDataList.Count; i++)
