@@ -10,6 +10,9 @@ namespace TestMobileApp.Droid
     /// </summary>
     public class ClsCryptoForAndroid : IClsCrypto
     {
+        //每个字节一个字符（0-255）
+        static readonly Encoding Latin1 = Encoding.GetEncoding("iso-8859-1");
+
         public ClsCryptoForAndroid()
             : base()
         {
@@ -86,6 +89,8 @@ namespace TestMobileApp.Droid
         /// <returns></returns>
         public string EncryptUser(string pstr)
         {
+            //按UTF-8字节编码，中文等非ASCII字符也能还原
+            pstr = Latin1.GetString(Encoding.UTF8.GetBytes(pstr));
             //循环要编码的字符串
             // 生成随机数类
             Random ra = new Random();
@@ -145,22 +150,21 @@ namespace TestMobileApp.Droid
             {
                 tempstr = tempstr + mycode.Substring(j + 1, 1);
             }
-            return tempstr;
+            return Encoding.UTF8.GetString(Latin1.GetBytes(tempstr));
         }
 
         /// <summary>
-        ///of中Chr的实现是根据ASCII码返回对应的字符        
+        ///of中Chr的实现是根据字节值（0-255）返回对应的字符        
         /// </summary>        
-        /// <param name="asciiCode">ASCII值</param>        
-        /// <returns>ASCI值对应的字符</returns>        
+        /// <param name="asciiCode">字节值</param>        
+        /// <returns>字节值对应的字符</returns>        
         public string Chr(int asciiCode)
         {
             if (asciiCode >= 0 && asciiCode <= 255)
             {
 
-                System.Text.ASCIIEncoding asciiEncoding = new System.Text.ASCIIEncoding();
                 byte[] byteArray = new byte[] { (byte)asciiCode };
-                string strCharacter = asciiEncoding.GetString(byteArray);
+                string strCharacter = Latin1.GetString(byteArray);
                 return (strCharacter);
             }
 
@@ -168,16 +172,15 @@ namespace TestMobileApp.Droid
         }
 
         /// <summary>
-        /// of中Asc的实现是返回参数第一个字母的ascii码                
+        /// of中Asc的实现是返回参数第一个字母的字节值（0-255）                
         /// </summary>        
         /// <param name="character">字符</param>        
-        /// <returns>字符对应的Ascii值</returns>        
+        /// <returns>字符对应的字节值</returns>        
         public int Asc(string character)
         {
             if (character.Length == 1)
             {
-                System.Text.ASCIIEncoding asciiEncoding = new System.Text.ASCIIEncoding();
-                int intAsciiCode = (int)asciiEncoding.GetBytes(character)[0];
+                int intAsciiCode = (int)Latin1.GetBytes(character)[0];
                 return (intAsciiCode);
             }
 

@@ -38,7 +38,7 @@ namespace TestMobileApp.Droid
             string WLANMAC = wm.ConnectionInfo.MacAddress;
             BluetoothAdapter bta = null;
             bta = BluetoothAdapter.DefaultAdapter;
-            string BTMAC = bta.Address;
+            string BTMAC = bta != null ? bta.Address : "";
 
             string m_szDevIDShort = DEVICE_ID + PhoneModel + ANDROID_ID + WLANMAC + BTMAC;
             // Md5(m_szDevIDShort)

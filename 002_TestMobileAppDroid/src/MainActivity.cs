@@ -74,15 +74,20 @@ namespace TestMobileApp.Droid
 
         void CurrentDomain_UnhandledException(object sender, UnhandledExceptionEventArgs e)
         {
-            Toast toast = Toast.MakeText(this, e.ExceptionObject.ToString(), ToastLength.Long);
-            toast.SetGravity(global::Android.Views.GravityFlags.Center, 0, 0);
-            toast.Show();
+            // 异常可能来自后台线程，提示在主线程显示
+            RunOnUiThread(() =>
+            {
+                Toast toast = Toast.MakeText(this, e.ExceptionObject.ToString(), ToastLength.Long);
+                toast.SetGravity(global::Android.Views.GravityFlags.Center, 0, 0);
+                toast.Show();
+            });
         }
 
 
 
         protected override void OnDestroy()
         {
+            AppDomain.CurrentDomain.UnhandledException -= CurrentDomain_UnhandledException;
             base.OnDestroy();
         }
 

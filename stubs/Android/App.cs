@@ -301,6 +301,19 @@ namespace Android.App
             DeviceState.Show("activity", GetType().Name + " finished");
         }
 
+        /// <summary>Runs action at once on the main thread, else posts it to the main thread.</summary>
+        public void RunOnUiThread(Action action)
+        {
+            if (DeviceState.Looper.IsMainThread)
+            {
+                action();
+            }
+            else
+            {
+                DeviceState.Looper.Post(action, 0);
+            }
+        }
+
         // The calls the stand-in host makes, as Android's activity thread does.
         public void PerformCreate(Bundle savedInstanceState)
         {

@@ -167,7 +167,8 @@ namespace Android.Bluetooth
 {
     public sealed class BluetoothAdapter : Java.Lang.Object
     {
-        public static BluetoothAdapter DefaultAdapter => new BluetoothAdapter();
+        /// <summary>None on a phone without Bluetooth (no BluetoothMac in its identity), as on Android.</summary>
+        public static BluetoothAdapter DefaultAdapter => DeviceState.Identity.ContainsKey("BluetoothMac") ? new BluetoothAdapter() : null;
 
         public string Address => DeviceState.Identity["BluetoothMac"];
     }

@@ -221,7 +221,7 @@ namespace StandInServers
         }
 
         /// <summary>
-        /// EncryptUser writes each character after a random one, every character as three decimal
+        /// EncryptUser writes each UTF-8 byte after a random one, every byte as three decimal
         /// digits, then swaps each pair of digits; this undoes it.
         /// </summary>
         static string DecodePassword(string encoded)
@@ -236,7 +236,7 @@ namespace StandInServers
             {
                 characters.Append((char)int.Parse(digits.ToString(i, 3)));
             }
-            return new string(characters.ToString().Where((c, i) => i % 2 == 1).ToArray());
+            return Encoding.UTF8.GetString(Encoding.Latin1.GetBytes(characters.ToString().Where((c, i) => i % 2 == 1).ToArray()));
         }
         #endregion
 

@@ -45,6 +45,20 @@ namespace TestMobileApp.Tests
             string preferences = File.ReadAllText(Path.Combine(phone.DataDir, "shared_prefs", "userconfig.xml"));
             Assert.Contains("<string name=\"msn\">" + deviceId + "</string>", preferences);
             Assert.Contains("<string name=\"appversion\">" + GlobleClass.curVersion + "</string>", preferences);
+
+            // A phone without Bluetooth has no adapter; its id is made without that address.
+            string bluetooth = id["BluetoothMac"];
+            id.Remove("BluetoothMac");
+            try
+            {
+                var noBluetooth = fixture.Launch();
+                Assert.Contains("page: YlWebLoginPage 用户登录", noBluetooth.Log);
+                Assert.Contains("<string name=\"msn\">" + Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(id["DeviceId"] + model + id["AndroidId"] + id["WifiMac"]))) + "</string>", File.ReadAllText(Path.Combine(noBluetooth.DataDir, "shared_prefs", "userconfig.xml")));
+            }
+            finally
+            {
+                id["BluetoothMac"] = bluetooth;
+            }
         }
 
         [Fact]

@@ -186,7 +186,7 @@ namespace TestMobileApp.Tests
         {
             var crypto = new ClsCryptoForAndroid();
 
-            foreach (string password in new[] { "zs123456", "guest", "a b!~" })
+            foreach (string password in new[] { "zs123456", "guest", "a b!~", "张三é" })
             {
                 Assert.Equal(password, crypto.DecryptUser(crypto.EncryptUser(password)));
             }
