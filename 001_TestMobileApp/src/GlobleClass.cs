@@ -138,7 +138,7 @@ namespace TestMobileApp
             // name is inserted into the pattern unescaped, so regex metacharacters in it are
             // interpreted. Returns the first value up to the next "&" or the end, or "" when there
             // is no match.
-            Match m = Regex.Match(url, "(?:^|/?|&)" + name + "=([^&]*)(?:&|$)");
+            Match m = Regex.Match(url, "(?:^|[/?#&])" + name + "=([^&]*)(?:&|$)");
             if (m.Success)
             {
                 return m.Groups[1].Value;

@@ -55,7 +55,7 @@ namespace TestMobileApp
 				}
 				else if(klineWeb.IsVisible)
 				{
-					if(tickWeb.IsVisible)
+					if(klineWeb.IsVisible)
 					{
 						try
 						{
@@ -70,7 +70,7 @@ namespace TestMobileApp
 				}
 				else if(quoteWeb.IsVisible)
 				{
-					if(tickWeb.IsVisible)
+					if(quoteWeb.IsVisible)
 					{
 						try
 						{

@@ -617,7 +617,7 @@ namespace TestMobileApp
 					Replace("<span class=\"vipmenu_m\"><a href=\"http://members.example/index.aspx?catid=A0A1A1728A1790&openwithie=true\" style=\"text:expression(target=\"_blank\")\" target=\"_blank\">续费\\加订</a></span>", "");
 			}
 
-			data = data.Replace("\"", "\\\"").Replace("/", "\\/").Replace("\r", "\\r").Replace("\n", "\\n");
+			data = data.Replace("\\", "\\\\").Replace("\"", "\\\"").Replace("/", "\\/").Replace("\r", "\\r").Replace("\n", "\\n");
 
 			string errStr1 = "document.getElementById(\"lbcontent\").innerHTML=\"" + data + "\";";
 			zendelorNxWeb.myEvalJavaScript(errStr1);
@@ -880,7 +880,7 @@ namespace TestMobileApp
 		{
 			if (urlParam.Contains("winform:"))
 			{
-				ProcessingCommand(urlParam, f10Web);
+				ProcessingCommand(urlParam, searchWeb);
 				return false;
 			}
 			else

@@ -587,9 +587,13 @@ namespace TestMobileApp
                         if (curAppInfo.CurViewState != CustomViewState.CFINX && GlobleClass.CurUserInfo.IsShowNx)
                         {
 
-                            // Takes the last entry of CFINXHistoryUrlList. An empty list would
-                            // throw ArgumentOutOfRangeException here, inside the timer callback,
-                            // and the HUD would then stay up.
+                            // Takes the last entry of CFINXHistoryUrlList. An empty saved list
+                            // starts again from the members' start page, as a start without a
+                            // restore does.
+                            if (CFINXHistoryUrlList.Count == 0)
+                            {
+                                CFINXHistoryUrlList.Add(GlobleClass.CurUserInfo.SelectNXServerAddress + "/vip2008.aspx");
+                            }
                             string zendelorNxUrl = CFINXHistoryUrlList[CFINXHistoryUrlList.Count - 1];
                             // A tm timestamp is appended only when the URL has none, so an
                             // existing one is never repeated. The separator depends on whether a

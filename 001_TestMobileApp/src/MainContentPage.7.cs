@@ -11,7 +11,8 @@ namespace TestMobileApp
 		#region "设置界面的函数======================================"
 		/// <summary>
 		/// Shows the alert-mode action sheet, applies the chosen mode to CurUserInfo and saves all
-		/// settings. Choosing cancel matches no option, so nothing changes and nothing is saved.
+		/// settings. Choosing cancel, or dismissing the sheet (null), matches no option, so nothing
+		/// changes and nothing is saved.
 		/// </summary>
 		private async Task CheckBellOrVibration()
 		{
@@ -70,7 +71,7 @@ namespace TestMobileApp
 
 
 			string action = await DisplayActionSheet("消息接收（响铃、震动）设置",
-							"取消", null, sPart1, sPart2, sPart3, sPart4, sPart5);
+							"取消", null, sPart1, sPart2, sPart3, sPart4, sPart5) ?? "";
 
 			bool isSaveValue = false;
 
@@ -186,7 +187,7 @@ namespace TestMobileApp
 
 
 			string action = await DisplayActionSheet("选择内线更新时间",
-							"取消", null, sPart1, sPart2, sPart3, sPart4);
+							"取消", null, sPart1, sPart2, sPart3, sPart4) ?? "";
 
 			bool isSaveValue = false;
 

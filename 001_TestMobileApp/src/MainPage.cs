@@ -18,7 +18,7 @@ namespace TestMobileApp
             myWeb.WidthRequest = 500;
 
             myWeb2 = new MyWebBrowser();
-            myWeb.MySetSupportZoonFun(false);
+            myWeb2.MySetSupportZoonFun(false);
             myWeb2.BackgroundColor = Color.Lime;
             myWeb2.HeightRequest = 200;
             myWeb2.WidthRequest = 320;

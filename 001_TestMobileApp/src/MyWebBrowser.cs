@@ -160,9 +160,8 @@ namespace TestMobileApp
 			 // 如果i=no 那么开启 特定的应用比如说 alipayclient微信等 
 	if (Device.OS == TargetPlatform.iOS)
 	{
-		// This is a plain substring test, so a URL that also contains text like "wifi=no" matches
-		// as well.
-		if (urlParam.Contains("i=no"))
+		// Only the parameter i itself counts, not one that ends in i such as "wifi=no".
+		if (System.Text.RegularExpressions.Regex.IsMatch(urlParam, "[?&#]i=no"))
 		{ //如果参数字符串中含有这个字符串 i 表示如果是我们本地有 调起应用的需求则是 不仅仅需要弹起IE 还要弹起其他的app 应用
 			if (MyShouldStartLoadEvent != null)
 			{

@@ -167,7 +167,7 @@ namespace TestMobileApp
         //得到加密安全密钥
         public string GetEncryptPwd()
         {
-            if (string.IsNullOrEmpty(GlobleClass.CurUserInfo.NetKey) || string.IsNullOrEmpty(GlobleClass.CurUserInfo.Userid))
+            if (string.IsNullOrEmpty(GlobleClass.CurUserInfo.NetKey) || string.IsNullOrEmpty(GlobleClass.CurUserInfo.Userid) || GlobleClass.CurUserInfo.NetKey.Length < 9 || GlobleClass.CurUserInfo.Userid.Length < 8)
             {
                 return "";
             }

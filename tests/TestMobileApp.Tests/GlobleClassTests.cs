@@ -50,6 +50,7 @@ namespace TestMobileApp.Tests
             Assert.Equal("600000", GlobleClass.GetUrlHashParam("http://quotes.example/quote.aspx?stockid=600000&sc=phone", "stockid"));
             Assert.Equal("sz002594", GlobleClass.GetUrlHashParam("http://x.example/cfidata.aspx?a=1&stockcode=sz002594", "stockcode"));
             Assert.Equal("", GlobleClass.GetUrlHashParam("http://x.example/cfidata.aspx?a=1", "stockid"));
+            Assert.Equal("9", GlobleClass.GetUrlHashParam("http://x.example/cfidata.aspx?stockid=600000&id=9", "id"));
         }
 
         [Fact]

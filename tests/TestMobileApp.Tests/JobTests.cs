@@ -139,6 +139,13 @@ namespace TestMobileApp.Tests
             Assert.Equal(FirstMember.Userid, GlobleClass.CurUserInfo.Userid);
             Assert.Contains("内线", phone.Do("screen").Line("text: "));
             Assert.StartsWith("<username>" + FirstMember.Name + "</username><userpwd>", phone.File("userConfig.cfg"));
+
+            // The last member's name and password hold characters that have a meaning in an address.
+            var special = fixture.Data.Members.Last();
+            phone.Run("tap settingBtn.png", "answer 重新登陆");
+            lines = phone.LogIn(Login(special.Name, special.Password));
+            Assert.DoesNotContain(lines, l => l.StartsWith("alert: "));
+            Assert.Equal(special.NetKey, GlobleClass.CurUserInfo.NetKey);
         }
 
         [Fact]
@@ -232,6 +239,14 @@ namespace TestMobileApp.Tests
             phone.Do("wait 1");
 
             Assert.StartsWith("web: " + QuoteServer + "/chart_tick.html", phone.Do("screen").Line("web: "));
+
+            // Closing search starts the timer of the chart or list it covered again.
+            phone.Run("click winform:kline:jump:nothing:714_day_0", "wait 1", "tap searchbtn.png");
+            Assert.Contains("script: externalcallSetTimerEnable(true)", phone.Do("tap searchbtn.png"));
+            phone.Do("tap 市场");
+            phone.ClickLink(fixture.Data.SiteRows("group").First()[2]);
+            phone.Do("tap searchbtn.png");
+            Assert.Contains("script: externalcallSetTimerEnable(true)", phone.Do("tap searchbtn.png"));
         }
 
         [Fact]
@@ -245,6 +260,12 @@ namespace TestMobileApp.Tests
             string shown = lines.Last(l => l.StartsWith("script: document.getElementById(\"lbcontent\").innerHTML="));
             Assert.Contains(FirstMember.Name + "的内线", shown);
             Assert.All(fixture.Data.MemberMessages.Where(m => m.Owner == FirstMember.Name), m => Assert.Contains(m.Text, shown));
+
+            // With a userid too short to make the page's key, the page shows empty.
+            GlobleClass.CurUserInfo.Userid = FirstMember.Userid.Substring(0, 4);
+            lines = phone.Run("tap 内线", "tap settingBtn.png", "answer 刷新当前页面", "wait 1");
+            Assert.DoesNotContain(lines, l => l.StartsWith("exception: "));
+            Assert.Equal("script: document.getElementById(\"lbcontent\").innerHTML=\"<span id=\\\"de\\\"><\\/span>\";", lines.Last(l => l.StartsWith("script: document.getElementById(\"lbcontent\").innerHTML=")));
         }
 
         [Fact]
@@ -304,6 +325,15 @@ namespace TestMobileApp.Tests
             phone.Do("tap 确定");
             Assert.DoesNotContain("版本号", phone.Do("screen").Line("text: "));
 
+            // A sheet dismissed without a choice changes nothing.
+            string settings = phone.File(GlobleClass.SettingConfigPath);
+            foreach (string sheet in new[] { "设置内线自动刷新时间", "设置消息接收响铃震动" })
+            {
+                phone.Run("tap settingBtn.png", "answer " + sheet);
+                Assert.DoesNotContain(phone.DismissSheet(), l => l.StartsWith("exception: "));
+            }
+            Assert.Equal(settings, phone.File(GlobleClass.SettingConfigPath));
+
             Assert.Contains("page: YlWebLoginPage 用户登录", phone.Run("tap settingBtn.png", "answer 重新登陆"));
             Assert.Equal("", phone.File(GlobleClass.ZENDELORCloudAppInfoPath));
         }
@@ -329,6 +359,25 @@ namespace TestMobileApp.Tests
             Assert.Contains("alert: 提示  是否恢复您上次使用时访问的页面位置？ [加载 / 取消]", again.LogIn(Guest));
             Assert.Contains("loaded: " + list, again.Run("answer 加载", "wait 6"));
             Assert.Equal("web: " + list, again.Do("screen").Line("web: "));
+
+            // A member's saved session with no members' pages restores them from the start page.
+            string memberDir = StandInFixture.NewDataDir();
+            Directory.CreateDirectory(Path.Combine(memberDir, "files"));
+            File.WriteAllText(Path.Combine(memberDir, "files", GlobleClass.ZENDELORCloudAppInfoPath), GlobleClass.ObjectToJson(new AppInfoState
+            {
+                SaveTime = DateTime.Now,
+                SaveUserName = FirstMember.Name,
+                ZENDELORWebUrlString = "http://m.portal.example/",
+                ZENDELORHisyoryUrlList = new List<string>(),
+                CFINXHistoryUrlList = new List<string>(),
+                MarketHistoryUrlList = new List<string> { "winform:tree:jump:nothing:" },
+                CurViewState = CustomViewState.ZENDELOR,
+            }));
+            var member = fixture.Launch(memberDir);
+            Assert.Contains("alert: 提示  是否恢复您上次使用时访问的页面位置？ [加载 / 取消]", member.LogIn(Login(FirstMember.Name, FirstMember.Password)));
+            var restored = member.Run("answer 加载", "wait 6");
+            Assert.DoesNotContain(restored, l => l.StartsWith("exception: "));
+            Assert.Contains(restored, l => l.StartsWith("load: " + MembersServer + "/vip2008.aspx?tm="));
         }
 
         [Fact]

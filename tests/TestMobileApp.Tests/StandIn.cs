@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using AndroidStandIn;
 using StandInDevice;
 using StandInServers;
 using Xunit;
@@ -45,10 +46,10 @@ namespace TestMobileApp.Tests
     /// <summary>The device lines a person types, and reading what the phone printed.</summary>
     public static class PhoneActions
     {
-        /// <summary>The address the login form's script makes for a login.</summary>
+        /// <summary>The address the login form's script makes for a login, the name and password escaped as encodeURIComponent does.</summary>
         public static string Login(string user, string password, bool remember = true, int hq = 0, int nx = 0)
         {
-            return "click winform:<hqselect>" + hq + " </hqselect><nxselect>" + nx + "</nxselect><username>" + user + "</username><pwd>" + password + "</pwd><ischeck>" + (remember ? "true" : "false") + "</ischeck>";
+            return "click winform:<hqselect>" + hq + " </hqselect><nxselect>" + nx + "</nxselect><username>" + Uri.EscapeDataString(user) + "</username><pwd>" + Uri.EscapeDataString(password) + "</pwd><ischeck>" + (remember ? "true" : "false") + "</ischeck>";
         }
 
         public static readonly string Guest = Login("guest", "guest");
@@ -93,6 +94,15 @@ namespace TestMobileApp.Tests
         {
             string notification = phone.Do("screen").Last(l => l.StartsWith("notification ") && l.EndsWith("| " + text));
             return phone.Do("notification " + notification.Substring(13, notification.IndexOf(':') - 13));
+        }
+
+        /// <summary>Dismisses the newest action sheet without a choice, as a tap outside it does.</summary>
+        public static IReadOnlyList<string> DismissSheet(this Phone phone)
+        {
+            var sheet = DeviceState.Prompts.Last(p => p.Kind == "sheet");
+            DeviceState.Prompts.Remove(sheet);
+            sheet.Answer(null);
+            return phone.Do("wait 0");
         }
 
         public static MainContentPage MainScreen()
