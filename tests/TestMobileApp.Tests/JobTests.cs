@@ -41,9 +41,10 @@ namespace TestMobileApp.Tests
             Assert.StartsWith("load: http://serverlist.example/ylwebset.htm?tm=", lines.Line("load: "));
             var id = DeviceState.Identity;
             string model = "35" + string.Concat(new[] { "Board", "Brand", "CpuAbi", "Device", "Display", "Host", "Id", "Manufacturer", "Model", "Product", "Tags", "Type", "User" }.Select(k => id[k].Length % 10));
-            string deviceId = Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(id["DeviceId"] + model + id["AndroidId"] + id["WifiMac"] + id["BluetoothMac"])));
-            string preferences = File.ReadAllText(Path.Combine(phone.DataDir, "shared_prefs", "userconfig.xml"));
-            Assert.Contains("<string name=\"msn\">" + deviceId + "</string>", preferences);
+            Func<string, string> deviceId = bluetooth => Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(id["DeviceId"] + model + id["AndroidId"] + id["WifiMac"] + bluetooth)));
+            Func<Phone, string> preferencesOf = p => File.ReadAllText(Path.Combine(p.DataDir, "shared_prefs", "userconfig.xml"));
+            string preferences = preferencesOf(phone);
+            Assert.Contains("<string name=\"msn\">" + deviceId(id["BluetoothMac"]) + "</string>", preferences);
             Assert.Contains("<string name=\"appversion\">" + GlobleClass.curVersion + "</string>", preferences);
 
             // A phone without Bluetooth has no adapter; its id is made without that address.
@@ -53,7 +54,7 @@ namespace TestMobileApp.Tests
             {
                 var noBluetooth = fixture.Launch();
                 Assert.Contains("page: YlWebLoginPage 用户登录", noBluetooth.Log);
-                Assert.Contains("<string name=\"msn\">" + Convert.ToHexString(MD5.HashData(Encoding.UTF8.GetBytes(id["DeviceId"] + model + id["AndroidId"] + id["WifiMac"]))) + "</string>", File.ReadAllText(Path.Combine(noBluetooth.DataDir, "shared_prefs", "userconfig.xml")));
+                Assert.Contains("<string name=\"msn\">" + deviceId("") + "</string>", preferencesOf(noBluetooth));
             }
             finally
             {
